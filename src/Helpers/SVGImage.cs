@@ -32,6 +32,8 @@ namespace SvgRendererLibrary.Helpers
         {
             this.imageFormat = GraphicFormat.Emf;
             this.svgDoc = doc;
+            nsmgr = new XmlNamespaceManager(doc.NameTable);
+            nsmgr.AddNamespace("svg", doc.DocumentElement.NamespaceURI);
             InitImage();
         }
 
@@ -475,9 +477,7 @@ namespace SvgRendererLibrary.Helpers
                                                 DrawSymbol(node, style, objGraphics);
                                                 break;
 
-                                            // DrawGroup has an empty body, so references to a
-                                            // group draw nothing.
-                                            case "group":
+                                            case "g":
                                                 DrawGroup(node, style, objGraphics);
                                                 break;
                                         }
@@ -2035,9 +2035,7 @@ namespace SvgRendererLibrary.Helpers
             graphics.ScaleTransform(sx, sy);
             graphics.TranslateTransform(-cx, -cy);
 
-            // The symbol is rendered through its parent node, so every sibling of the symbol is
-            // drawn into this bitmap as well.
-            Render(graphics, node.ParentNode, null);
+            Render(graphics, node, null);
 
             if (graphics != null) graphics.Dispose();
 
@@ -2056,6 +2054,11 @@ namespace SvgRendererLibrary.Helpers
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
         public void DrawGroup(XmlNode node, StyleDictionary style, Graphics objGraphics)
         {
+            // The group's children are drawn moved by the use's x and y, then the transform is put back.
+            Matrix originalMatrix = objGraphics.Transform;
+            objGraphics.TranslateTransform(float.Parse(style.GetItem("x", "0")), float.Parse(style.GetItem("y", "0")));
+            Render(objGraphics, node, null);
+            objGraphics.Transform = originalMatrix;
         }
 
         // Helper Methods

@@ -1,0 +1,68 @@
+using System.Drawing;
+using System.Xml;
+using SvgRendererLibrary.Helpers;
+using Xunit;
+
+namespace SvgRendererLibrary.Tests
+{
+    public class SVGImageTests
+    {
+        private static XmlDocument Load(string svg)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(svg);
+            return doc;
+        }
+
+        [Fact]
+        public void DocumentConstructorRendersTheLoadedDocument()
+        {
+            XmlDocument doc = Load(
+                "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 100 50\">" +
+                "<rect x=\"20\" y=\"10\" width=\"30\" height=\"20\" fill=\"#00ff00\"/></svg>");
+            using (Bitmap image = new SVGImage(doc).Render(100, 50))
+            {
+                Assert.Equal(Color.Lime.ToArgb(), image.GetPixel(35, 20).ToArgb());
+                Assert.Equal(0, image.GetPixel(10, 20).A);
+            }
+        }
+
+        [Fact]
+        public void RenderReadsTheStyleSheetOfADocumentWithoutNamespace()
+        {
+            XmlDocument doc = Load(
+                "<svg viewBox=\"0 0 100 50\"><style>.bar { fill: #0000ff; }</style>" +
+                "<rect class=\"bar\" x=\"20\" y=\"10\" width=\"30\" height=\"20\"/></svg>");
+            using (Bitmap image = new SVGImage().Render(100, 50, doc))
+            {
+                Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(35, 20).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void UseDrawsTheSymbolAndTheGroupItNames()
+        {
+            XmlDocument doc = Load(
+                "<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" width=\"200\" height=\"100\" viewBox=\"0 0 200 100\">" +
+                "<defs>" +
+                "<symbol id=\"dot\" viewBox=\"0 0 20 20\"><circle cx=\"10\" cy=\"10\" r=\"10\" fill=\"red\"/></symbol>" +
+                "<g id=\"grp\"><rect x=\"0\" y=\"0\" width=\"20\" height=\"20\" fill=\"blue\"/></g>" +
+                "</defs>" +
+                "<rect x=\"0\" y=\"0\" width=\"200\" height=\"100\" fill=\"white\"/>" +
+                "<use xlink:href=\"#dot\" x=\"10\" y=\"10\" width=\"40\" height=\"40\"/>" +
+                "<use xlink:href=\"#grp\" x=\"100\" y=\"10\"/>" +
+                "<rect x=\"0\" y=\"80\" width=\"10\" height=\"10\" fill=\"black\"/>" +
+                "</svg>");
+            using (Bitmap image = new SVGImage(doc).Render(200, 100))
+            {
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(30, 30).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), image.GetPixel(13, 13).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(110, 20).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), image.GetPixel(5, 5).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), image.GetPixel(125, 20).ToArgb());
+                // The group's move is undone, so what follows the use stands where it says.
+                Assert.Equal(Color.Black.ToArgb(), image.GetPixel(5, 85).ToArgb());
+            }
+        }
+    }
+}
