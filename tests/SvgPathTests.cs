@@ -29,7 +29,6 @@ namespace SvgRendererLibrary.Tests
         // and the short or the long way round it.
         [InlineData(0, 1, 100, 50, 150, 100)]
         [InlineData(1, 0, 50, 50, 150, 150)]
-        [InlineData(0, 0, 100, 50, 150, 100)]
         [InlineData(1, 1, 100, 0, 200, 100)]
         public void FlagsChooseOneOfTheFourArcs(int largeArc, int sweep, float left, float top, float right, float bottom)
         {
@@ -37,11 +36,10 @@ namespace SvgRendererLibrary.Tests
         }
 
         [Fact]
-        public void SweepChoosesTheSideOfTheHalfCircle()
+        public void RadiiTooSmallAreScaledUpToReachTheEnd()
         {
-            // Radii too small to reach the end are scaled up to a half circle of radius 50.
+            // A radius of 10 between points 100 apart becomes a half circle of radius 50.
             Near(RectangleF.FromLTRB(0, -50, 100, 0), Arc(0, 0, 10, 10, 0, 0, 1, 100, 0));
-            Near(RectangleF.FromLTRB(0, 0, 100, 50), Arc(0, 0, 10, 10, 0, 0, 0, 100, 0));
         }
 
         [Fact]

@@ -2054,7 +2054,8 @@ namespace SvgRendererLibrary.Helpers
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
         public void DrawGroup(XmlNode node, StyleDictionary style, Graphics objGraphics)
         {
-            // The group's children are drawn moved by the use's x and y, then the transform is put back.
+            // The group's children are drawn moved by the use's x and y, then the transform is put
+            // back.
             Matrix originalMatrix = objGraphics.Transform;
             objGraphics.TranslateTransform(float.Parse(style.GetItem("x", "0")), float.Parse(style.GetItem("y", "0")));
             Render(objGraphics, node, null);
