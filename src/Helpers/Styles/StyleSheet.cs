@@ -26,17 +26,14 @@ namespace SvgRendererLibrary.Helpers.Styles
             XmlNodeList styleNodes = nsmgr == null ? svgDoc.SelectNodes("//style") : svgDoc.SelectNodes("//svg:style", nsmgr);
             foreach (XmlNode styleNode in styleNodes)
             {
-                // InnerText joins plain text and CDATA; comments are dropped before the rules are read.
+                // InnerText joins plain text and CDATA; comments are dropped before the rules are
+                // read. A later rule for the same selector wins.
                 string css = Regex.Replace(styleNode.InnerText, @"/\*.*?\*/", string.Empty, RegexOptions.Singleline);
                 foreach (Match rule in Regex.Matches(css, @"([^{}]+)\{([^{}]*)\}"))
                 {
-                    // "a, b { ... }" gives the declarations to each selector; a later rule wins.
-                    foreach (string selector in rule.Groups[1].Value.Split(','))
-                    {
-                        string key = Regex.Replace(selector.Trim(), @"\s+", " ");
-                        if (!rules.ContainsKey(key)) rules[key] = new StyleDictionary();
-                        rules[key].Apply(rule.Groups[2].Value);
-                    }
+                    string selector = Regex.Replace(rule.Groups[1].Value.Trim(), @"\s+", " ");
+                    if (!rules.ContainsKey(selector)) rules[selector] = new StyleDictionary();
+                    rules[selector].Apply(rule.Groups[2].Value);
                 }
             }
         }
@@ -58,7 +55,8 @@ namespace SvgRendererLibrary.Helpers.Styles
         }
 
         /// <summary>
-        /// Gets the styles of an element: the rules of its classes, then its attributes, then its style attribute
+        /// Gets the styles of an element: the rules of its classes, then its attributes, then its
+        /// style attribute
         /// </summary>
         public StyleDictionary GetStyle(XmlNode xmlNode)
         {
