@@ -64,5 +64,36 @@ namespace SvgRendererLibrary.Tests
                 Assert.Equal(Color.Black.ToArgb(), image.GetPixel(5, 85).ToArgb());
             }
         }
+
+        [Fact]
+        public void UrlReferencesKeepTheWholeId()
+        {
+            XmlDocument doc = Load(
+                "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 200 100\"><defs>" +
+                "<linearGradient id=\"colour\"><stop offset=\"0%\" stop-color=\"red\"/><stop offset=\"100%\" stop-color=\"red\"/></linearGradient>" +
+                "<clipPath id=\"clipper\"><rect x=\"100\" y=\"0\" width=\"50\" height=\"100\"/></clipPath>" +
+                "</defs>" +
+                "<rect x=\"0\" y=\"0\" width=\"100\" height=\"100\" fill=\"url(#colour)\"/>" +
+                "<rect x=\"100\" y=\"0\" width=\"100\" height=\"100\" fill=\"blue\" clip-path=\"url(#clipper)\"/></svg>");
+            using (Bitmap image = new SVGImage(doc).Render(200, 100))
+            {
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(50, 50).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(125, 50).ToArgb());
+                Assert.Equal(0, image.GetPixel(175, 50).A);
+            }
+        }
+
+        [Fact]
+        public void ArcAfterACurveStartsAtTheCurrentPoint()
+        {
+            XmlDocument doc = Load(
+                "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 200 200\">" +
+                "<path d=\"M 20 100 C 20 50 80 50 80 100 A 30 30 0 0 0 140 100\" fill=\"none\" stroke=\"black\" stroke-width=\"4\"/></svg>");
+            using (Bitmap image = new SVGImage(doc).Render(200, 200))
+            {
+                Assert.Equal(Color.Black.ToArgb(), image.GetPixel(110, 129).ToArgb());
+                Assert.Equal(0, image.GetPixel(80, 140).A);
+            }
+        }
     }
 }

@@ -766,10 +766,8 @@ namespace SvgRendererLibrary.Helpers
                 
                 if (uri.StartsWith("url("))
                 {
-                    var charsToTrim = new char[] { ' ', 'u', 'r', 'l', '(', ')' };
-                    // Trim strips those characters only from both ends, leaving "#id" from
-                    // "url(#id)".
-                    String clipGroupName = uri.Trim(charsToTrim);
+                    // The text between "url(" and ")" is "#id".
+                    String clipGroupName = uri.Substring(4).Split(')')[0].Trim();
                     if (clipGroupName.StartsWith("#"))
                     {
                         Rectangle rect;
@@ -1341,8 +1339,7 @@ namespace SvgRendererLibrary.Helpers
                 // [PaintHandler] Gradients
                 if (strFill.StartsWith("url("))
                 {
-                    char[] charsToTrim = { ' ', 'u', 'r', 'l', '(', ')' };
-                    String strFillName = strFill.Trim(charsToTrim);
+                    String strFillName = strFill.Substring(4).Split(')')[0].Trim();
                     if (strFillName.StartsWith("#"))
                     {
                         string strFillXPath = "//*[@id=\"" + strFillName.Substring(1) + "\"]";
@@ -1803,8 +1800,8 @@ namespace SvgRendererLibrary.Helpers
             );
             // http://www.codeproject.com/Articles/10343/Microsoft-Visio-Stencil-Viewer ENDS
             var matches = crPath.Matches(strPath);
-            // lastX1/lastY1 hold the reflected control point used by the smooth commands T and S,
-            // and the arc start. Every other command resets them to the current point.
+            // lastX1/lastY1 hold the reflected control point used by the smooth commands T and S.
+            // Every other command resets them to the current point; an arc starts at lastX/lastY.
             float x = 0, y = 0, x1 = 0, y1 = 0, x2 = 0, y2 = 0, lastX = x, lastY = y, lastX1 = x1, lastY1 = y1;
             float rx = 0, ry = 0;
             Int32 sweep = 0, largeArc = 0, xAxisRotation = 0;
@@ -1866,7 +1863,7 @@ namespace SvgRendererLibrary.Helpers
 
                         SvgPath.AddToPath(
                             path, 
-                            new PointF(lastX1, lastY1), 
+                            new PointF(lastX, lastY), 
                             rx, ry, 
                             xAxisRotation, 
                             largeArc, 
