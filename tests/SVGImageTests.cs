@@ -27,11 +27,13 @@ namespace SvgRendererLibrary.Tests
             }
         }
 
-        [Fact]
-        public void RenderReadsTheStyleSheetOfADocumentWithoutNamespace()
+        [Theory]
+        [InlineData("")]
+        [InlineData(" xmlns=\"http://www.w3.org/2000/svg\"")]
+        public void RenderReadsTheStyleSheetOfADocumentWithOrWithoutNamespace(string xmlns)
         {
             XmlDocument doc = Load(
-                "<svg viewBox=\"0 0 100 50\"><style>.bar { fill: #0000ff; }</style>" +
+                "<svg" + xmlns + " viewBox=\"0 0 100 50\"><style>.bar { fill: #0000ff; }</style>" +
                 "<rect class=\"bar\" x=\"20\" y=\"10\" width=\"30\" height=\"20\"/></svg>");
             using (Bitmap image = new SVGImage().Render(100, 50, doc))
             {
@@ -69,14 +71,18 @@ namespace SvgRendererLibrary.Tests
         public void UrlReferencesKeepTheWholeId()
         {
             XmlDocument doc = Load(
-                "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 200 100\"><defs>" +
+                "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 300 100\"><defs>" +
+                "<linearGradient id=\"chart:shade\"><stop offset=\"0%\" stop-color=\"lime\"/><stop offset=\"100%\" stop-color=\"lime\"/></linearGradient>" +
                 "<linearGradient id=\"colour\"><stop offset=\"0%\" stop-color=\"red\"/><stop offset=\"100%\" stop-color=\"red\"/></linearGradient>" +
                 "<clipPath id=\"clipper\"><rect x=\"100\" y=\"0\" width=\"50\" height=\"100\"/></clipPath>" +
                 "</defs>" +
                 "<rect x=\"0\" y=\"0\" width=\"100\" height=\"100\" fill=\"url(#colour)\"/>" +
-                "<rect x=\"100\" y=\"0\" width=\"100\" height=\"100\" fill=\"blue\" clip-path=\"url(#clipper)\"/></svg>");
-            using (Bitmap image = new SVGImage(doc).Render(200, 100))
+                "<rect x=\"100\" y=\"0\" width=\"100\" height=\"100\" fill=\"blue\" clip-path=\"url(#clipper)\"/>" +
+                "<rect x=\"200\" y=\"0\" width=\"100\" height=\"100\" fill=\"url(#chart:shade)\"/></svg>");
+            using (Bitmap image = new SVGImage(doc).Render(300, 100))
             {
+                // The id keeps what follows its colon.
+                Assert.Equal(Color.Lime.ToArgb(), image.GetPixel(250, 50).ToArgb());
                 Assert.Equal(Color.Red.ToArgb(), image.GetPixel(50, 50).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(125, 50).ToArgb());
                 Assert.Equal(0, image.GetPixel(175, 50).A);
@@ -93,6 +99,43 @@ namespace SvgRendererLibrary.Tests
             {
                 Assert.Equal(Color.Black.ToArgb(), image.GetPixel(110, 129).ToArgb());
                 Assert.Equal(0, image.GetPixel(80, 140).A);
+            }
+        }
+
+        [Fact]
+        public void LinearGradientRunsAlongItsLineThroughEveryStop()
+        {
+            // The default line runs left to right; before the first stop and after the last the
+            // end colours hold.
+            XmlDocument doc = Load(
+                "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 200 100\"><defs>" +
+                "<linearGradient id=\"g\"><stop offset=\"25%\" stop-color=\"red\"/><stop offset=\"0.5\" stop-color=\"lime\"/><stop offset=\"75%\" stop-color=\"blue\"/></linearGradient>" +
+                "</defs><rect x=\"0\" y=\"0\" width=\"200\" height=\"100\" fill=\"url(#g)\"/></svg>");
+            using (Bitmap image = new SVGImage(doc).Render(200, 100))
+            {
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(20, 10).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(20, 90).ToArgb());
+                Color middle = image.GetPixel(100, 50);
+                Assert.True(middle.G > 240 && middle.R < 15 && middle.B < 15, middle.ToString());
+                Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(180, 10).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void LineAndRelativePathCommandsAreDrawn()
+        {
+            XmlDocument doc = Load(
+                "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 200 100\">" +
+                "<path d=\"M 10 10 H 40 V 40 h -30 Z m 0 50 h 30 v 30 h -30 Z\" fill=\"red\"/>" +
+                "<path d=\"M 60 30 c 0 -20 40 -20 40 0 a 20 20 0 0 1 -40 0\" fill=\"blue\"/></svg>");
+            using (Bitmap image = new SVGImage(doc).Render(200, 100))
+            {
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(25, 25).ToArgb());
+                // After Z the current point is back where the figure began.
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(25, 75).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(80, 20).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(80, 45).ToArgb());
+                Assert.Equal(0, image.GetPixel(110, 30).A);
             }
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace SvgRendererLibrary.Tests
@@ -15,7 +16,7 @@ namespace SvgRendererLibrary.Tests
             "<rect class=\"bar\" x=\"10\" y=\"40\" width=\"30\" height=\"60\"/>" +
             "<rect class=\"bar\" x=\"50\" y=\"40\" width=\"30\" height=\"60\" style=\"fill: #000000\" fill=\"#00ff00\"/>" +
             "<path d=\"M 150 50 L 150 0 A 50 50 0 0 1 200 50 Z\" fill=\"#dc3912\"/>" +
-            "<g class=\"axis\"><text x=\"90\" y=\"100\">WWW</text></g>" +
+            "<g class=\"axis\"><text x=\"90\" y=\"100\">WWW</text><text class=\"axis-label\" x=\"90\" y=\"60\">WW</text></g>" +
             "</svg>";
 
         private readonly string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -59,21 +60,30 @@ namespace SvgRendererLibrary.Tests
             }
         }
 
+        private static int RedPixels(Bitmap png, int top)
+        {
+            int red = 0;
+            for (int x = 90; x < 150; x++)
+                for (int y = top; y < top + 25; y++)
+                {
+                    Color c = png.GetPixel(x, y);
+                    if (c.R > 200 && c.G < 100 && c.B < 100) red++;
+                }
+            return red;
+        }
+
         [Fact]
         public void TextTakesTheStyleSheetRuleOfItsGroupsClass()
         {
             Convert("png", "100", "200");
-            int red = 0;
             using (Bitmap png = Output())
             {
-                for (int x = 90; x < 150; x++)
-                    for (int y = 75; y < 100; y++)
-                    {
-                        Color c = png.GetPixel(x, y);
-                        if (c.R > 200 && c.G < 100 && c.B < 100) red++;
-                    }
+                int text = RedPixels(png, 75);
+                // A class of the text's own whose name starts with the group's keeps the group's rule.
+                int label = RedPixels(png, 37);
+                Assert.True(text > 20, "red text pixels: " + text);
+                Assert.True(label > 20, "red axis-label pixels: " + label);
             }
-            Assert.True(red > 20, "red text pixels: " + red);
         }
 
         [Theory]
@@ -96,6 +106,16 @@ namespace SvgRendererLibrary.Tests
             {
                 Assert.Equal(new Size(960, 720), png.Size);
             }
+        }
+
+        [Fact]
+        public void AnOlderLongerOutputFileIsReplacedWhole()
+        {
+            File.WriteAllBytes(Path.Combine(dir, "out"), new byte[1 << 20]);
+            Assert.Equal("true", Convert("png", "100", "200"));
+            byte[] png = File.ReadAllBytes(Path.Combine(dir, "out"));
+            // The file ends with the PNG's last chunk, IEND, and its check bytes.
+            Assert.Equal(new byte[] { 0x49, 0x45, 0x4e, 0x44, 0xae, 0x42, 0x60, 0x82 }, png.Skip(png.Length - 8));
         }
 
         [Fact]

@@ -120,6 +120,7 @@ namespace SvgRendererLibrary.Helpers
         {
             // Read the SVG style sheet
             styleSheet = new StyleSheet(svgDoc, nsmgr);
+            clipGroups.Clear();
 
             // Find the root SVG element
             svgRoot = svgDoc.SelectSingleNode("/svg:svg", nsmgr);
@@ -148,8 +149,9 @@ namespace SvgRendererLibrary.Helpers
                     OnInit(svgLocation, imageFormat); // Initialize images
                     MemoryStream mstream = new MemoryStream();
                     // Rendering goes to memory first, so the output file receives bytes only after
-                    // rendering finishes.
+                    // rendering finishes; the old file is emptied just before they are written.
                     RenderImage(mstream);
+                    stream.SetLength(0);
                     mstream.WriteTo(stream);
                     stream.Close();
                     mstream.Close();
@@ -242,6 +244,7 @@ namespace SvgRendererLibrary.Helpers
                 RenderSVG(gfx, Width, Height, sx, sy);
 
                 if (gfx != null) gfx.Dispose();
+                if (metafile != null) metafile.Dispose();
                 if (bmp != null) bmp.Dispose();
             }
             catch (Exception e)
@@ -278,6 +281,7 @@ namespace SvgRendererLibrary.Helpers
             image.Save(stream, imf);
 
             if (g != null) g.Dispose();
+            if (image != null) image.Dispose();
         }
 
         public Bitmap Render(int width, int height)
@@ -298,12 +302,15 @@ namespace SvgRendererLibrary.Helpers
             {
                 // SVGImage now accepts an XML document instead of a file name
                 svgDoc = doc;
+                nsmgr = new XmlNamespaceManager(doc.NameTable);
+                nsmgr.AddNamespace("svg", doc.DocumentElement.NamespaceURI);
+                clipGroups.Clear();
             
                 // Read the SVG style sheet
                 styleSheet = new StyleSheet(svgDoc, nsmgr);
 
                 // Find the root SVG element
-                svgRoot = svgDoc.SelectSingleNode("svg");
+                svgRoot = svgDoc.SelectSingleNode("/svg:svg", nsmgr);
                 imageLoaded = true;
 
                 Bitmap image = new Bitmap(width, height);
@@ -772,8 +779,7 @@ namespace SvgRendererLibrary.Helpers
                     {
                         Rectangle rect;
 
-                        // Clip rectangles are cached by id for the lifetime of this instance, so a
-                        // later change to the same id in another document is not seen.
+                        // Clip rectangles are cached by id until another document is loaded.
                         if (clipGroups.ContainsKey(clipGroupName.Substring(1)))
                         {
                             rect = clipGroups[clipGroupName.Substring(1)];                         
@@ -1444,10 +1450,12 @@ namespace SvgRendererLibrary.Helpers
         /// <returns></returns>
         public Brush GetLinearGradientBrush(XmlNode node, RectangleF rect, string opacity)
         {
-            // The blend is sized for two stops, so a third stop element overflows the arrays and
-            // throws.
-            ColorBlend colorBlend = new ColorBlend(2);
-            int i = 0;
+            // The blend has a slot for each stop, and one at each end that carries the first and
+            // the last stop colour out to 0 and 1.
+            int stops = 0;
+            foreach (XmlNode stopNode in node.ChildNodes) if (stopNode.Name == "stop") stops++;
+            ColorBlend colorBlend = new ColorBlend(stops + 2);
+            int i = 1;
             StyleDictionary style;
             foreach (XmlNode stopNode in node.ChildNodes)
             {
@@ -1463,6 +1471,9 @@ namespace SvgRendererLibrary.Helpers
                     i++;
                 }
             }
+            colorBlend.Colors[0] = colorBlend.Colors[1];
+            colorBlend.Colors[i] = colorBlend.Colors[i - 1];
+            colorBlend.Positions[i] = 1;
             style = new StyleDictionary();
             style["x1"] = "0%";
             style["y1"] = "0%";
@@ -1478,15 +1489,14 @@ namespace SvgRendererLibrary.Helpers
             if (ClassicMode)
             {
                 // Only the first two stops are used, so any later stop colours are ignored here.
-                Color col = GetBlendedColor(colorBlend.Colors[0], colorBlend.Colors[1]);
+                Color col = GetBlendedColor(colorBlend.Colors[1], colorBlend.Colors[2]);
                 SolidBrush brushGradient = new SolidBrush(col);                               
                 return brushGradient;
             }
             else
             {
-                // Stop positions and the x1/y1/x2/y2 points computed above are not used here; the
-                // gradient always runs vertically between the first two stop colours over rect.
-                LinearGradientBrush brushGradient = new LinearGradientBrush(rect, colorBlend.Colors[0], colorBlend.Colors[1], LinearGradientMode.Vertical);
+                LinearGradientBrush brushGradient = new LinearGradientBrush(linePoint1, linePoint2, colorBlend.Colors[0], colorBlend.Colors[i]);
+                brushGradient.InterpolationColors = colorBlend;
                 return brushGradient;
             }
         }
@@ -1657,10 +1667,10 @@ namespace SvgRendererLibrary.Helpers
         {
 
             var charsToTrim = new char[] { ' ', '%' };
-            // Only a trailing % and spaces are removed; a value with no % is still divided by 100,
-            // so "0.5" gives 0.005.
+            // Only a trailing % and spaces are removed; a value with no % is already a fraction,
+            // so "50%" and "0.5" both give 0.5.
             float f = float.Parse(percentageString.TrimEnd(charsToTrim));
-            f = f / 100;
+            if (IsPercentage(percentageString)) f = f / 100;
 
             return f;
         }
@@ -1757,7 +1767,7 @@ namespace SvgRendererLibrary.Helpers
                 @"(?<y>-?\d+\.?\d*))" +
 
                 // "Close the path will also do as "Move By". 
-                @"|((?<op>Z))" +
+                @"|((?<op>Z|z))" +
 
 
                 // "x-axis-rotation" 
@@ -1804,6 +1814,8 @@ namespace SvgRendererLibrary.Helpers
             // Every other command resets them to the current point; an arc starts at lastX/lastY.
             float x = 0, y = 0, x1 = 0, y1 = 0, x2 = 0, y2 = 0, lastX = x, lastY = y, lastX1 = x1, lastY1 = y1;
             float rx = 0, ry = 0;
+            // startX/startY hold where the figure began, to which Z brings the current point back.
+            float startX = 0, startY = 0;
             Int32 sweep = 0, largeArc = 0, xAxisRotation = 0;
             string lastOp = "L";
             string currentOp;
@@ -1813,6 +1825,8 @@ namespace SvgRendererLibrary.Helpers
                 // A coordinate pair with no letter repeats the previous command. After M, that is
                 // L, and after m it is l, which matches the SVG implicit lineto.
                 if (currentOp == String.Empty) currentOp = lastOp;
+                // A lowercase command is relative: its points are offsets from the current point.
+                float dx = char.IsLower(currentOp[0]) ? lastX : 0, dy = char.IsLower(currentOp[0]) ? lastY : 0;
                 switch (currentOp)
                 {
                     case "L":
@@ -1835,6 +1849,7 @@ namespace SvgRendererLibrary.Helpers
                         lastX = float.Parse(m.Groups["x"].ToString());
                         lastY = float.Parse(m.Groups["y"].ToString());
                         path.StartFigure();
+                        startX = lastX; startY = lastY;
                         lastX1 = lastX; lastY1 = lastY;
                         lastOp = "L";
                         break;
@@ -1842,15 +1857,32 @@ namespace SvgRendererLibrary.Helpers
                         lastX += float.Parse(m.Groups["x"].ToString());
                         lastY += float.Parse(m.Groups["y"].ToString());
                         path.StartFigure();
+                        startX = lastX; startY = lastY;
                         lastX1 = lastX; lastY1 = lastY;
                         lastOp = "l";
                         break;
-                    // Only uppercase Z is matched by the pattern, so a lowercase z is never
-                    // recognised.
+                    case "H":
+                    case "h":
+                        x = dx + float.Parse(m.Groups["x"].ToString());
+                        path.AddLine(lastX, lastY, x, lastY);
+                        lastX = x;
+                        lastX1 = lastX; lastY1 = lastY;
+                        break;
+                    case "V":
+                    case "v":
+                        y = dy + float.Parse(m.Groups["y"].ToString());
+                        path.AddLine(lastX, lastY, lastX, y);
+                        lastY = y;
+                        lastX1 = lastX; lastY1 = lastY;
+                        break;
                     case "Z": 
+                    case "z": 
                         path.CloseFigure();
+                        lastX = startX; lastY = startY;
+                        lastX1 = lastX; lastY1 = lastY;
                         break;
                     case "A":
+                    case "a":
                         rx = float.Parse(m.Groups["rx"].ToString());
                         ry = float.Parse(m.Groups["ry"].ToString());
 
@@ -1858,8 +1890,8 @@ namespace SvgRendererLibrary.Helpers
                         largeArc = int.Parse(m.Groups["largeArc"].ToString());
                         sweep = int.Parse(m.Groups["sweep"].ToString());
 
-                        x = float.Parse(m.Groups["x"].ToString());
-                        y = float.Parse(m.Groups["y"].ToString());
+                        x = dx + float.Parse(m.Groups["x"].ToString());
+                        y = dy + float.Parse(m.Groups["y"].ToString());
 
                         SvgPath.AddToPath(
                             path, 
@@ -1875,10 +1907,11 @@ namespace SvgRendererLibrary.Helpers
                         lastX1 = lastX; lastY1 = lastY;
                         break;
                     case "Q":
-                        x = float.Parse(m.Groups["x"].ToString());
-                        y = float.Parse(m.Groups["y"].ToString());
-                        x1 = float.Parse(m.Groups["x1"].ToString());
-                        y1 = float.Parse(m.Groups["y1"].ToString());
+                    case "q":
+                        x = dx + float.Parse(m.Groups["x"].ToString());
+                        y = dy + float.Parse(m.Groups["y"].ToString());
+                        x1 = dx + float.Parse(m.Groups["x1"].ToString());
+                        y1 = dy + float.Parse(m.Groups["y1"].ToString());
                         // The quadratic is approximated by a cubic whose two control points both
                         // sit on the quadratic control point.
                         path.AddBezier(lastX, lastY, x1, y1, x1, y1, x, y);
@@ -1889,20 +1922,22 @@ namespace SvgRendererLibrary.Helpers
                         lastY1 = 2f * lastY - y1;
                         break;
                     case "C":
-                        x = float.Parse(m.Groups["x"].ToString());
-                        y = float.Parse(m.Groups["y"].ToString());
-                        x1 = float.Parse(m.Groups["x1"].ToString());
-                        y1 = float.Parse(m.Groups["y1"].ToString());
-                        x2 = float.Parse(m.Groups["x2"].ToString());
-                        y2 = float.Parse(m.Groups["y2"].ToString());
+                    case "c":
+                        x = dx + float.Parse(m.Groups["x"].ToString());
+                        y = dy + float.Parse(m.Groups["y"].ToString());
+                        x1 = dx + float.Parse(m.Groups["x1"].ToString());
+                        y1 = dy + float.Parse(m.Groups["y1"].ToString());
+                        x2 = dx + float.Parse(m.Groups["x2"].ToString());
+                        y2 = dy + float.Parse(m.Groups["y2"].ToString());
                         path.AddBezier(lastX, lastY, x1, y1, x2, y2, x, y);
                         lastX = x; lastY = y;
                         lastX1 = 2f * lastX - x2;
                         lastY1 = 2f * lastY - y2;
                         break;
                     case "T":
-                        x = float.Parse(m.Groups["x"].ToString());
-                        y = float.Parse(m.Groups["y"].ToString());
+                    case "t":
+                        x = dx + float.Parse(m.Groups["x"].ToString());
+                        y = dy + float.Parse(m.Groups["y"].ToString());
                         // For T, the stored reflected point serves as the quadratic control point.
                         path.AddBezier(lastX, lastY, lastX1, lastY1, lastX1, lastY1, x, y);
                         lastX = x; lastY = y;
@@ -1910,10 +1945,11 @@ namespace SvgRendererLibrary.Helpers
                         lastY1 = 2f * lastY - lastY1;
                         break;
                     case "S":
-                        x = float.Parse(m.Groups["x"].ToString());
-                        y = float.Parse(m.Groups["y"].ToString());
-                        x2 = float.Parse(m.Groups["x2"].ToString());
-                        y2 = float.Parse(m.Groups["y2"].ToString());
+                    case "s":
+                        x = dx + float.Parse(m.Groups["x"].ToString());
+                        y = dy + float.Parse(m.Groups["y"].ToString());
+                        x2 = dx + float.Parse(m.Groups["x2"].ToString());
+                        y2 = dy + float.Parse(m.Groups["y2"].ToString());
                         path.AddBezier(lastX, lastY, lastX1, lastY1, x2, y2, x, y);
                         lastX = x; lastY = y;
                         lastX1 = 2f * lastX - x2;

@@ -87,9 +87,10 @@ namespace SvgRendererLibrary.Helpers.Styles
             {
                 if (kvcss.Trim() != string.Empty && kvcss.Contains(":"))
                 {
-                    string[] kv = kvcss.Split(':');
+                    // Only the first colon ends the name, so a value such as "url(a:b)" stays whole.
+                    string[] kv = kvcss.Split(new char[] { ':' }, 2);
                     //concat applied class name
-                    if (kv[0].Trim() == "class" && !string.IsNullOrEmpty(classValue) && !kv[1].Contains(classValue))
+                    if (kv[0].Trim() == "class" && !string.IsNullOrEmpty(classValue) && !(" " + kv[1].Trim() + " ").Contains(" " + classValue + " "))
                     {
                         Dictionary[kv[0].Trim()] = classValue + " " + kv[1].Trim();
                     }
@@ -145,7 +146,7 @@ namespace SvgRendererLibrary.Helpers.Styles
             {
                 if (kvcss.Trim() != string.Empty)
                 {
-                    string[] kv = kvcss.Split(':');
+                    string[] kv = kvcss.Split(new char[] { ':' }, 2);
                     // Throws on a key that is already present, or on a non-blank piece without a
                     // colon, unlike Apply.
                     Dictionary.Add(kv[0].Trim(), kv[1].Trim());
