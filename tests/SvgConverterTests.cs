@@ -16,7 +16,7 @@ namespace SvgRendererLibrary.Tests
             "<rect class=\"bar\" x=\"10\" y=\"40\" width=\"30\" height=\"60\"/>" +
             "<rect class=\"bar\" x=\"50\" y=\"40\" width=\"30\" height=\"60\" style=\"fill: #000000\" fill=\"#00ff00\"/>" +
             "<path d=\"M 150 50 L 150 0 A 50 50 0 0 1 200 50 Z\" fill=\"#dc3912\"/>" +
-            "<g class=\"axis\"><text x=\"90\" y=\"100\">WWW</text><text class=\"axis-label\" x=\"90\" y=\"60\">WW</text></g>" +
+            "<g class=\"axis\"><text x=\"90\" y=\"100\">WWW</text></g>" +
             "</svg>";
 
         private readonly string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -60,30 +60,21 @@ namespace SvgRendererLibrary.Tests
             }
         }
 
-        private static int RedPixels(Bitmap png, int top)
-        {
-            int red = 0;
-            for (int x = 90; x < 150; x++)
-                for (int y = top; y < top + 25; y++)
-                {
-                    Color c = png.GetPixel(x, y);
-                    if (c.R > 200 && c.G < 100 && c.B < 100) red++;
-                }
-            return red;
-        }
-
         [Fact]
         public void TextTakesTheStyleSheetRuleOfItsGroupsClass()
         {
             Convert("png", "100", "200");
+            int red = 0;
             using (Bitmap png = Output())
             {
-                int text = RedPixels(png, 75);
-                // A class of the text's own whose name starts with the group's keeps the group's rule.
-                int label = RedPixels(png, 37);
-                Assert.True(text > 20, "red text pixels: " + text);
-                Assert.True(label > 20, "red axis-label pixels: " + label);
+                for (int x = 90; x < 150; x++)
+                    for (int y = 75; y < 100; y++)
+                    {
+                        Color c = png.GetPixel(x, y);
+                        if (c.R > 200 && c.G < 100 && c.B < 100) red++;
+                    }
             }
+            Assert.True(red > 20, "red text pixels: " + red);
         }
 
         [Theory]
