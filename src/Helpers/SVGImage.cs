@@ -501,10 +501,10 @@ namespace SvgRendererLibrary.Helpers
 
 
         /// <summary>
-        /// Drawing and converting "ellipse" to os.
+        /// Drawing and converting "ellipse" to gdi.
         /// </summary>
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         private void DrawEllipse(Graphics objGraphics, StyleDictionary style)
         {
             try
@@ -544,7 +544,7 @@ namespace SvgRendererLibrary.Helpers
         /// Drawing and converting "circle" to gdi.
         /// </summary>
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         private void DrawCircle(Graphics objGraphics, StyleDictionary style)
         {
             try
@@ -583,10 +583,10 @@ namespace SvgRendererLibrary.Helpers
 
 
         /// <summary>
-        /// Drawing and converting "line" to os.
+        /// Drawing and converting "line" to gdi.
         /// </summary>
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         private void DrawLine(Graphics objGraphics, StyleDictionary style)
         {
             try
@@ -636,7 +636,7 @@ namespace SvgRendererLibrary.Helpers
         /// <summary>
         /// Checking to see if the element is a gridline.
         /// </summary>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         private bool IsGridLine(StyleDictionary style)
         {
             string strStroke = style["stroke"];
@@ -676,7 +676,7 @@ namespace SvgRendererLibrary.Helpers
         /// Drawing and converting "rect" to gdi.
         /// </summary>
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         private void DrawRect(Graphics objGraphics, StyleDictionary style)
         {
             try
@@ -760,7 +760,7 @@ namespace SvgRendererLibrary.Helpers
         /// Setting to clip for the node.
         /// </summary>
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         public ScopeGuard ClipGroup(Graphics objGraphics, StyleDictionary style)
         {
 
@@ -839,11 +839,11 @@ namespace SvgRendererLibrary.Helpers
         }
 
         /// <summary>
-        /// Drawing and converting "polyline" to os.
+        /// Drawing and converting "polyline" to gdi.
         /// </summary>
         /// <param name="path">GraphicsPath converted by converting "polyline".</param>
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         public void DrawPolyLine(GraphicsPath path, StyleDictionary style, Graphics objGraphics)
         {
             if (path != null)
@@ -862,11 +862,11 @@ namespace SvgRendererLibrary.Helpers
         }
 
         /// <summary>
-        /// Drawing and converting "path" to os.
+        /// Drawing and converting "path" to gdi.
         /// </summary>
         /// <param name="path">GraphicsPath converted by converting "path".</param>
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         public void DrawPath(GraphicsPath path, StyleDictionary style, Graphics objGraphics)
         {
 
@@ -912,7 +912,7 @@ namespace SvgRendererLibrary.Helpers
         /// <summary>
         /// converting a font height.
         /// </summary>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         /// <returns>A font height is returned.</returns>
         public float FontHeight(StyleDictionary style)
         {
@@ -930,11 +930,11 @@ namespace SvgRendererLibrary.Helpers
         }
 
         /// <summary>
-        /// Drawing and converting "text" to os.
+        /// Drawing and converting "text" to gdi.
         /// </summary>
         /// <param name="textNode">XmlNode by reading "text" of SVG.</param>
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         public void DrawText(XmlNode textNode, StyleDictionary style, Graphics objGraphics)
         {
             // The transform is saved up front and restored in finally, because rotated text
@@ -1166,21 +1166,21 @@ namespace SvgRendererLibrary.Helpers
         }
 
         /// <summary>
-        /// Converting "stork-width" to float.
+        /// Converting "stroke-width" to float.
         /// </summary>
-        /// <param name="style">Style specified to SWG tag</param>
-        /// <param name="culture">A variable used when converting "stork-width" to numerical value of float.</param>
-        /// <returns>Variable converted to float by reading "stork-width"</returns>
+        /// <param name="style">Style specified to SVG tag</param>
+        /// <param name="culture">A variable used when converting "stroke-width" to numerical value of float.</param>
+        /// <returns>Variable converted to float by reading "stroke-width"</returns>
         public float StrokeWidth(StyleDictionary style, CultureInfo culture)
         {
             return float.Parse(style.GetItem("stroke-width", "1"),  culture);
         }
 
         /// <summary>
-        /// Obtaining Pen to be used in stork.
+        /// Obtaining Pen to be used in stroke.
         /// </summary>
-        /// <param name="style">Style specified to SWG tag</param>
-        /// <returns>Used for Pen of a stork.</returns>
+        /// <param name="style">Style specified to SVG tag</param>
+        /// <returns>Used for Pen of a stroke.</returns>
         public Pen GetStrokePen(StyleDictionary style)
         {
             Pen penStroke = null;
@@ -1318,7 +1318,7 @@ namespace SvgRendererLibrary.Helpers
         /// <summary>
         /// Obtaining Brush to be used in filling.
         /// </summary>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         /// <returns>Used for brush of filling.</returns>
         public Brush GetFillBrush(StyleDictionary style)
         {
@@ -1330,7 +1330,7 @@ namespace SvgRendererLibrary.Helpers
         /// <summary>
         /// Obtaining Brush to be used in filling.
         /// </summary>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         /// <param name="rect">Size of filled Brush of.</param>
         /// <returns>Used for brush of filling.</returns>
         public Brush GetFillBrush(StyleDictionary style, RectangleF rect)
@@ -2033,11 +2033,11 @@ namespace SvgRendererLibrary.Helpers
         }
 
         /// <summary>
-        /// Drawing and converting "symbol" to os.
+        /// Drawing and converting "symbol" to gdi.
         /// </summary>
         /// <param name="node">XmlNode of "symbol"</param>
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         public void DrawSymbol(XmlNode node, StyleDictionary style, Graphics objGraphics)
         {
             if (node == null) return;
@@ -2080,10 +2080,10 @@ namespace SvgRendererLibrary.Helpers
         }
 
         /// <summary>
-        /// Drawing and converting "group" to os.
+        /// Drawing and converting "group" to gdi.
         /// </summary>
         /// <param name="node">XmlNode of "group"</param>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         /// <param name="objGraphics">Converted result is placed from this argument.</param>
         public void DrawGroup(XmlNode node, StyleDictionary style, Graphics objGraphics)
         {
@@ -2112,7 +2112,7 @@ namespace SvgRendererLibrary.Helpers
         /// <summary>
         /// SmoothingMode of a Graphics class.
         /// </summary>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         /// <returns>The constant of SmoothingMode of enumerated constants.</returns>
         private SmoothingMode GetSmoothingMode(StyleDictionary style)
         {
@@ -2141,7 +2141,7 @@ namespace SvgRendererLibrary.Helpers
         /// <summary>
         /// TextRenderingHint of a Graphics class.
         /// </summary>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         /// <returns>The constant of TextRenderingHint of enumerated constants.</returns>
         private TextRenderingHint GetTextRenderingHint(StyleDictionary style)
         {
@@ -2170,7 +2170,7 @@ namespace SvgRendererLibrary.Helpers
         /// <summary>
         /// SmoothingMode of a Graphics class at the time of the character rendering which added the outline.
         /// </summary>
-        /// <param name="style">Style specified to SWG tag</param>
+        /// <param name="style">Style specified to SVG tag</param>
         /// <returns>The constant of SmoothingMode of enumerated constants.</returns>
         private SmoothingMode GetOutlineTextSmoothingMode(StyleDictionary style)
         {
