@@ -55,9 +55,9 @@ namespace SvgRendererLibrary
                 double imgHeight = 0;
                 // Size is used only when both parse; if width parses and height fails, the natural
                 // size is used. Values round half to even, so 100.5 gives 100.
-                bool retVal = Double.TryParse(width, out imgWidth) && Double.TryParse(height, out imgHeight);
+                bool sizesParsed = Double.TryParse(width, out imgWidth) && Double.TryParse(height, out imgHeight);
 
-                if (retVal)
+                if (sizesParsed)
                 {
                     ret = img.ConvertImage(source, destination, gFormat, Convert.ToInt32(Math.Round(imgWidth, 0)), Convert.ToInt32(Math.Round(imgHeight, 0)));
                 }

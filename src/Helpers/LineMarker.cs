@@ -27,10 +27,10 @@ namespace SvgRendererLibrary.Helpers {
 
 		private readonly WriteMarkerDelegate _writeMarker;
 
-		delegate void WriteMarkerDelegate(GraphicsPath w);
+		delegate void WriteMarkerDelegate(GraphicsPath path);
 
-		public void Write(GraphicsPath r) {
-			_writeMarker.Invoke(r);
+		public void Write(GraphicsPath path) {
+			_writeMarker.Invoke(path);
 		}
 
 		public static readonly LineMarker None = new LineMarker("None", WriteNone, 0);
@@ -55,27 +55,27 @@ namespace SvgRendererLibrary.Helpers {
 		}
 
 
-		private static void WriteNone(GraphicsPath g) {
+		private static void WriteNone(GraphicsPath path) {
 			// intentionally empty
 		}
 
-		private static void WriteCircle(GraphicsPath g) {
+		private static void WriteCircle(GraphicsPath path) {
 			int radius = 2;
-			g.AddEllipse(new Rectangle(origin.X - radius, origin.Y - radius, radius*2, radius*2));
+			path.AddEllipse(new Rectangle(origin.X - radius, origin.Y - radius, radius*2, radius*2));
 		}
 
-		private static void WriteArrow(GraphicsPath g) {
+		private static void WriteArrow(GraphicsPath path) {
 			Point p = origin;
 			// Two open strokes from the tip back 6 units and 3 to either side; not closed, so not
 			// fillable.
 			p.Offset(6, -3);
-			g.AddLine(origin, p);
+			path.AddLine(origin, p);
 			p = origin;
 			p.Offset(6, 3);
-			g.AddLine(origin, p);
+			path.AddLine(origin, p);
 		}
 
-		private static void WriteFillArrow(GraphicsPath g) {
+		private static void WriteFillArrow(GraphicsPath path) {
 			List<Point> points = new List<Point>();
 			points.Add(origin); // top left
 			Point p = origin;
@@ -84,10 +84,10 @@ namespace SvgRendererLibrary.Helpers {
 			p = origin;
 			p.Offset(6, 3);
 			points.Add(p);
-			g.AddPolygon(points.ToArray());
+			path.AddPolygon(points.ToArray());
 		}
 
-		private static void WriteStealthArrow(GraphicsPath g) {
+		private static void WriteStealthArrow(GraphicsPath path) {
 			List<Point> points = new List<Point>();
 			points.Add(origin); // top left
 			Point p = origin;
@@ -101,7 +101,7 @@ namespace SvgRendererLibrary.Helpers {
 			p = origin;
 			p.Offset(6, 3);
 			points.Add(p);
-			g.AddPolygon(points.ToArray());
+			path.AddPolygon(points.ToArray());
 		}
 	}
 }

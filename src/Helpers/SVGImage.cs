@@ -645,7 +645,7 @@ namespace SvgRendererLibrary.Helpers
                 string strPattern = style["stroke-dasharray"];
                 // Excel uses "stroke-opacity" attribute instead of "opacity" for
                 //  this gridline it seems.
-                string strEmcOpacity = style["stroke-opacity"];
+                string strStrokeOpacity = style["stroke-opacity"];
                 string strOpacity = style["opacity"];
                 float opacity = 1.0f;
                 if (strOpacity != string.Empty)
@@ -654,10 +654,10 @@ namespace SvgRendererLibrary.Helpers
                 }
 
                 // stroke-opacity overrides opacity here as well.
-                if (strEmcOpacity != string.Empty)
+                if (strStrokeOpacity != string.Empty)
                 {
                     // Overrides opacity
-                    opacity = float.Parse(strEmcOpacity);
+                    opacity = float.Parse(strStrokeOpacity);
                 }
 
                 bool bHasDash = false;
@@ -1349,20 +1349,20 @@ namespace SvgRendererLibrary.Helpers
                     if (strFillName.StartsWith("#"))
                     {
                         string strFillXPath = "//*[@id=\"" + strFillName.Substring(1) + "\"]";
-                        XmlNode XNode = svgRoot.SelectSingleNode(strFillXPath);
+                        XmlNode fillNode = svgRoot.SelectSingleNode(strFillXPath);
                         // An unknown reference returns null, which leaves the shape unfilled
                         // instead of failing.
-                        if (XNode==null)
+                        if (fillNode==null)
                         {
                             return null;
                         }
-                        switch (XNode.Name)
+                        switch (fillNode.Name)
                         {
                             case "linearGradient":
-                                brushFill = GetLinearGradientBrush(XNode, rect, style["fill-opacity"]);
+                                brushFill = GetLinearGradientBrush(fillNode, rect, style["fill-opacity"]);
                                 break;
                             case "pattern":
-                                brushFill = GetPatternBrush(XNode, rect);
+                                brushFill = GetPatternBrush(fillNode, rect);
                                 break;
                             default:
                                 brushFill = null;
@@ -2145,26 +2145,26 @@ namespace SvgRendererLibrary.Helpers
         /// <returns>The constant of TextRenderingHint of enumerated constants.</returns>
         private TextRenderingHint GetTextRenderingHint(StyleDictionary style)
         {
-            TextRenderingHint smoothingMode = TextRenderingHint.AntiAliasGridFit;
+            TextRenderingHint textRenderingHint = TextRenderingHint.AntiAliasGridFit;
             switch (style["text-rendering"])
             {
                 case "auto":
-                    smoothingMode = TextRenderingHint.AntiAliasGridFit;
+                    textRenderingHint = TextRenderingHint.AntiAliasGridFit;
                     break;
                 case "optimizeSpeed":
-                    smoothingMode = TextRenderingHint.SingleBitPerPixelGridFit;
+                    textRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
                     break;
                 case "optimizeLegibility":
-                    smoothingMode = TextRenderingHint.AntiAliasGridFit;
+                    textRenderingHint = TextRenderingHint.AntiAliasGridFit;
                     break;
                 case "geometricPrecision":
-                    smoothingMode = TextRenderingHint.AntiAlias;
+                    textRenderingHint = TextRenderingHint.AntiAlias;
                     break;
                 default:
-                    smoothingMode = this.defaultTextRenderingHint;
+                    textRenderingHint = this.defaultTextRenderingHint;
                     break;
             }
-            return smoothingMode;
+            return textRenderingHint;
         }
 
         /// <summary>

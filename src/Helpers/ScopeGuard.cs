@@ -8,11 +8,11 @@ namespace SvgRendererLibrary.Helpers
     /// </summary>
     public class ScopeGuard : IDisposable
     {
-        private readonly ScopeGuardDelegate _d;
+        private readonly ScopeGuardDelegate _cleanup;
 
         public ScopeGuard(ScopeGuardDelegate d)
         {
-            _d = d;
+            _cleanup = d;
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace SvgRendererLibrary.Helpers
 
         public void Dispose()
         {
-            _d();
+            _cleanup();
         }
     }
 }

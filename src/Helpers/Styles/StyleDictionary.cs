@@ -76,14 +76,14 @@ namespace SvgRendererLibrary.Helpers.Styles
         {
             string classValue = string.Empty;
             // A null string throws here. Pieces that are blank or have no colon are skipped.
-            string[] CSSList = cssString.Split(';');
+            string[] cssList = cssString.Split(';');
             //get applied class name if it exists
             if (Dictionary.Contains("class"))
             {
                 classValue = Dictionary["class"].ToString();
             }
 
-            foreach (string kvcss in CSSList)
+            foreach (string kvcss in cssList)
             {
                 if (kvcss.Trim() != string.Empty && kvcss.Contains(":"))
                 {
@@ -128,10 +128,10 @@ namespace SvgRendererLibrary.Helpers.Styles
         {
             // Only the style attribute is read. Use ApplyAttributes to take the other attributes
             // too.
-            XmlNode Attrs = xmlNode.Attributes.GetNamedItem("style");
-            if (Attrs != null)
+            XmlNode styleAttribute = xmlNode.Attributes.GetNamedItem("style");
+            if (styleAttribute != null)
             {
-                this.Apply(Attrs.Value);
+                this.Apply(styleAttribute.Value);
             }
         }
 
