@@ -79,9 +79,8 @@ namespace SvgRendererLibrary.Helpers
             // Open the SVG file as an XML document
             svgDoc = new XmlDocument();
             svgDoc.XmlResolver = null; // no access to external schemas/DTD
-            String svgString = "";
             StreamReader stmread = File.OpenText(filename);
-            svgString = stmread.ReadToEnd();
+            String svgString = stmread.ReadToEnd();
             stmread.Close();
             svgDoc.LoadXml(svgString);
 
@@ -238,10 +237,8 @@ namespace SvgRendererLibrary.Helpers
                 if (g != null) g.Dispose();
 
                 Graphics gfx = Graphics.FromImage(metafile);
-                float sx = 1f;
-                float sy = 1f;
 
-                RenderSVG(gfx, Width, Height, sx, sy);
+                RenderSVG(gfx, Width, Height, 1.0f, 1.0f);
 
                 if (gfx != null) gfx.Dispose();
                 if (metafile != null) metafile.Dispose();
@@ -332,10 +329,8 @@ namespace SvgRendererLibrary.Helpers
             if (!imageLoaded)
                 return;
 
-            XmlNode root = svgRoot;
-
             // Set the viewport
-            String viewBox = root.Attributes.GetNamedItem("viewBox").Value;
+            String viewBox = svgRoot.Attributes.GetNamedItem("viewBox").Value;
             // The viewBox must be four values separated by whitespace. A comma-separated viewBox
             // fails to parse and the exception reaches the caller.
             String[] viewBoxValues = viewBox.Split();
@@ -344,8 +339,6 @@ namespace SvgRendererLibrary.Helpers
             float vw = float.Parse(viewBoxValues[2]);
             float vh = float.Parse(viewBoxValues[3]);
 
-            float cx = vx;
-            float cy = vy;
             // The scale maps the viewBox onto the output size: a 480-wide viewBox drawn at 960
             // gives sx 2.
             float sx = (width * factorX) / vw;
@@ -356,9 +349,9 @@ namespace SvgRendererLibrary.Helpers
             // Scaling is applied before the translation, and GDI+ prepends transforms, so points
             // are shifted by the viewBox origin first and then scaled.
             objGraphics.ScaleTransform(sx, sy);
-            objGraphics.TranslateTransform(-cx, -cy);
+            objGraphics.TranslateTransform(-vx, -vy);
 
-            Render(objGraphics, root, null);
+            Render(objGraphics, svgRoot, null);
         }
 
         public void Render(Graphics objGraphics, XmlNode containerNode, StyleDictionary parentStyle)
@@ -610,9 +603,7 @@ namespace SvgRendererLibrary.Helpers
                         // -> .NET rendering is also applied, so we need a hack to adjust it into a thinner line.
                         if ((ClassicMode) && isGridLine)
                         {
-                            Brush b = null;
-
-                            b = new HatchBrush(HatchStyle.Percent20, penStroke.Color, Color.Transparent);
+                            Brush b = new HatchBrush(HatchStyle.Percent20, penStroke.Color, Color.Transparent);
                             
                             Pen winPen = new Pen(b, 0.25f);
 
@@ -925,8 +916,7 @@ namespace SvgRendererLibrary.Helpers
             }
             // Font size uses the thread culture, unlike stroke width, so a decimal point fails to
             // parse under comma-decimal cultures.
-            float returnValue = float.Parse(fontSize, System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat);
-            return returnValue;
+            return float.Parse(fontSize, System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat);
         }
 
         /// <summary>
@@ -1280,7 +1270,7 @@ namespace SvgRendererLibrary.Helpers
                         {
                             lineMarker.Write(gpCap);
                             Point rotatePointCenter = new Point(0, 0);
-                            System.Drawing.Drawing2D.Matrix rotateCapMatrix = new System.Drawing.Drawing2D.Matrix();
+                            Matrix rotateCapMatrix = new Matrix();
                             // The marker outline is turned 270 degrees about the origin before it
                             // becomes the start cap.
                             rotateCapMatrix.RotateAt(270, rotatePointCenter);
@@ -1506,7 +1496,7 @@ namespace SvgRendererLibrary.Helpers
             Func<byte, byte, int> blend = (a, b) => {
                 // This is the per-channel midpoint, rounded down: 200 and 101 give floor(301 / 2)
                 // = 150.
-                return Convert.ToInt32(Math.Floor((Convert.ToInt32(a)+Convert.ToInt32(b))/2f));
+                return Convert.ToInt32(Math.Floor((a+b)/2f));
             };
             return Color.FromArgb(blend(c1.A, c2.A), blend(c1.R, c2.R), blend(c1.G, c2.G), blend(c1.B, c2.B));
         }
@@ -1633,7 +1623,7 @@ namespace SvgRendererLibrary.Helpers
 
            Func<byte, int> WithAlpha = (n) =>
            {
-               return Convert.ToInt32(Math.Floor(Convert.ToInt32(n) * alphaFactor));
+               return Convert.ToInt32(Math.Floor(n * alphaFactor));
            };
 
            if (alpha > 0)
@@ -2054,10 +2044,8 @@ namespace SvgRendererLibrary.Helpers
             float vw = float.Parse(viewBoxValues[2]);
             float vh = float.Parse(viewBoxValues[3]);
 
-            float cx = vx;
-            float cy = vy;
-            float sx = (float)width / vw;
-            float sy = (float)height / vh;
+            float sx = width / vw;
+            float sy = height / vh;
 
             Bitmap bitmap = new Bitmap(width, height);
             Graphics graphics = Graphics.FromImage(bitmap);
@@ -2066,7 +2054,7 @@ namespace SvgRendererLibrary.Helpers
             graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
 
             graphics.ScaleTransform(sx, sy);
-            graphics.TranslateTransform(-cx, -cy);
+            graphics.TranslateTransform(-vx, -vy);
 
             Render(graphics, node, null);
 
@@ -2074,7 +2062,7 @@ namespace SvgRendererLibrary.Helpers
 
             // Adding half the viewBox origin to the draw position is how the symbol bitmap is
             // placed here; with a viewBox at 0 0 it lands exactly at x, y.
-            objGraphics.DrawImage(bitmap, x + cx / 2, y + cy / 2, (float)width, (float)height);
+            objGraphics.DrawImage(bitmap, x + vx / 2, y + vy / 2, width, height);
 
             if (bitmap != null) bitmap.Dispose();
         }
