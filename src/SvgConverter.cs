@@ -10,8 +10,6 @@ namespace SvgRendererLibrary
     /// </summary>
     public class SvgConverter
     {
-        #region Version2
-
         public string ConvertSvgImage(string source, string destination, string format, string height, string width)
         {
             GraphicFormat gFormat;
@@ -71,10 +69,5 @@ namespace SvgRendererLibrary
 
             return ret;
         }
-
-
-
-
-        #endregion
     }
 }

@@ -1332,7 +1332,7 @@ namespace SvgRendererLibrary.Helpers
             if (strFill == string.Empty) strFill = "none";
             if (strFill != "none")
             {
-                // [PaintHandler] Gradients
+                // Gradients
                 if (strFill.StartsWith("url("))
                 {
                     String strFillName = strFill.Substring(4).Split(')')[0].Trim();
@@ -1363,7 +1363,7 @@ namespace SvgRendererLibrary.Helpers
                     {
                         // A url() value without a # falls back to solid white.
                         brushFill = new SolidBrush(Color.White);
-                    }//[/PaintHandler] Gradients
+                    }
                 }
                 else
                 {
